@@ -1,0 +1,119 @@
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Windows;
+
+namespace ObreRel.Tabs.Code
+{
+    public partial class SensorTabViewModel : ViewModelBase, IValidatableObject, INotifyPropertyChanged
+    {
+        // To be able to call methods in the MainWindow, all viewmodels are separated from the MainWindowViewModel.
+        // Each viewmodel constructor is then called with its parrents viewmodel as parameter.
+        private MainWindowViewModel _mwvm;          // ViewModel for M# device conntroll
+        /// <summary>
+        /// The view model for the single-sensor tab. CommandParam1 to CommandParam4 hold the fields
+        /// that sensor commands take: manufacturer, serial number, device type, version.
+        /// </summary>
+        private SensorTabModel _model;              // A helper class for this viewmodel
+
+        private string _commandParam1;              // Sensor manufacturer
+        private string _commandParam2;              // Sensor serial number
+        private string _commandParam3;              // Sensor device type
+        private string _commandParam4;              // Sensor version
+        private string _sensorResult;
+
+
+        #region ViewModel Constructors
+        /// <summary>
+        /// This default constructor must exist for viewmodel instantiation in XAML
+        /// </summary>
+        public SensorTabViewModel()
+        {
+            // The model is given this instance so it can reset the parameters through the public
+            // setters.
+            _model = new SensorTabModel(this);
+            // The fields start as empty strings, not null, so bindings and validation see an empty
+            // value.
+            _commandParam1 = "";
+            _commandParam2 = "";
+            _commandParam3 = "";
+            _commandParam4 = "";
+        }
+
+        /// <summary>
+        /// A constructor that can take the parrents ViewModel as input.
+        /// </summary>
+        /// <param name="vm"></param>
+        public SensorTabViewModel(MainWindowViewModel vm) : this()
+        {
+            // Establish a reference to the parents ViewModel
+            _mwvm = vm;
+        }
+        #endregion ViewModel Constructors
+
+
+        #region Properties
+        /// <summary>
+        /// Sensor manufacturer.
+        /// </summary>
+        public string CommandParam1
+        {
+            get { return _commandParam1; }
+
+            set
+            {
+                SetProperty(ref _commandParam1, value);
+                // Validation reruns on every change, so error state follows each edit.
+                Validate(null);                     // On property changes, make new validation during binding
+            }
+        }
+
+        /// <summary>
+        /// Serial number of sensor.
+        /// </summary>
+        public string CommandParam2
+        {
+            get { return _commandParam2; }
+            set
+            {
+                SetProperty(ref _commandParam2, value);
+                Validate(null);                     // On property changes, make new validation during binding
+            }
+        }
+
+        /// <summary>
+        /// Device type for sensor
+        /// </summary>
+        public string CommandParam3
+        {
+            get { return _commandParam3; }
+            set
+            {
+                SetProperty(ref _commandParam3, value);
+                Validate(null);                     // On property changes, make new validation during binding
+            }
+        }
+
+        /// <summary>
+        /// Device type version.
+        /// </summary>
+        public string CommandParam4
+        {
+            get { return _commandParam4; }
+            set
+            {
+                SetProperty(ref _commandParam4, value);
+                Validate(null);                     // On property changes, make new validation during binding
+            }
+        }
+
+        /// <summary>
+        /// Value set by the response from command 'LIST SENSORS'
+        /// </summary>
+        public string SensorResult
+        {
+            get { return _sensorResult; }
+            set { SetProperty(ref _sensorResult, value); }
+        }
+        #endregion Properties
+  }
+}
