@@ -13,14 +13,17 @@ public partial class MainWindow : Window
 {
     
     /// <summary>
-    /// No logic is shown here beyond loading the XAML; the view contains the login, overlay and
-    /// info bar elements.
+    /// Loads the XAML and gives the window its view model, which the login, overlay, device views
+    /// and info bar bind to. Closing the window logs out from the gateway.
     /// </summary>
     public MainWindow()
     {
 
         InitializeComponent();
 
+        var viewModel = new MainWindowViewModel();
+        DataContext = viewModel;
+        Closing += (s, e) => viewModel.Close();
     }
 
 

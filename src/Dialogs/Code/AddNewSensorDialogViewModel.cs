@@ -139,9 +139,9 @@ namespace ObreRel.Dialogs.Code
         public string FilePath
         {
             get => _filePath;
-            // Setting a validated field calls Validate with a null context. Validate is an
-            // iterator, so this call runs none of its checks until something enumerates the
-            // result.
+            // Unlike the sensor fields, this calls the IValidatableObject Validate with a null
+            // context. It is an iterator, so this call runs none of its checks until something
+            // enumerates the result.
             set { SetProperty(ref _filePath, value); OnPropertyChanged(nameof(FilePath)); Validate(null!); }
         }
 
@@ -175,35 +175,35 @@ namespace ObreRel.Dialogs.Code
         public string SensorManCode
         {
             get => _sensorManCode;
-            set { SetProperty(ref _sensorManCode, value); OnPropertyChanged(nameof(SensorManCode)); Validate(null!); }
+            set { SetProperty(ref _sensorManCode, value); OnPropertyChanged(nameof(SensorManCode)); Validate(); }
         }
         private string _sensorManCode = "";
 
         public string SensorSerialNr
         {
             get => _sensorSerialNr;
-            set { SetProperty(ref _sensorSerialNr, value); OnPropertyChanged(nameof(SensorSerialNr)); Validate(null!); }
+            set { SetProperty(ref _sensorSerialNr, value); OnPropertyChanged(nameof(SensorSerialNr)); Validate(); }
         }
         private string _sensorSerialNr = "";
 
         public string SensorDeviceType
         {
             get => _sensorDeviceType;
-            set { SetProperty(ref _sensorDeviceType, value); OnPropertyChanged(nameof(SensorDeviceType)); Validate(null!); }
+            set { SetProperty(ref _sensorDeviceType, value); OnPropertyChanged(nameof(SensorDeviceType)); Validate(); }
         }
         private string _sensorDeviceType = "";
 
         public string SensorProtocolVersion
         {
             get => _sensorProtocolVersion;
-            set { SetProperty(ref _sensorProtocolVersion, value); OnPropertyChanged(nameof(SensorProtocolVersion)); Validate(null!); }
+            set { SetProperty(ref _sensorProtocolVersion, value); OnPropertyChanged(nameof(SensorProtocolVersion)); Validate(); }
         }
         private string _sensorProtocolVersion = "";
 
         public string SensorKey
         {
             get => _sensorKey;
-            set { SetProperty(ref _sensorKey, value); OnPropertyChanged(nameof(SensorKey)); Validate(null!); }
+            set { SetProperty(ref _sensorKey, value); OnPropertyChanged(nameof(SensorKey)); Validate(); }
         }
         private string _sensorKey = "";
 

@@ -53,7 +53,11 @@ namespace ObreRel.Dialogs.Code
         public string? DeviceInfo
         {
             get { return _deviceInfo; }
-            set { SetProperty(ref _deviceInfo, value); }
+            set
+            {
+                SetProperty(ref _deviceInfo, value);
+                OnPropertyChanged(nameof(DeviceInfo));
+            }
         }
         public string? ConnectionState
         {

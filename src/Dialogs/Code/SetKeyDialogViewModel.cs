@@ -27,9 +27,9 @@ namespace ObreRel.Dialogs.Code
         public string? SensorProtocolVersion { get { return _sensorProtocolVersion; } set { SetProperty(ref _sensorProtocolVersion, value); } }
         string? _sensorKey = "";
         /// <summary>
-        /// Validation runs on each change, but its lazy result is not enumerated here.
+        /// Validation runs on each change, so HasErrors follows the key as it is typed.
         /// </summary>
-        public string? SensorKey { get { return _sensorKey; } set { SetProperty(ref _sensorKey, value); Validate(default(ValidationContext)); } }
+        public string? SensorKey { get { return _sensorKey; } set { SetProperty(ref _sensorKey, value); Validate(); } }
 
         /// <summary>
         /// Exactly 32 hex digits bounded by word boundaries; since IsMatch searches, a longer text

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 
+using ObreRel.Data;
 using ObreRel.Dialogs;
 
 namespace ObreRel.Tabs.Code
@@ -736,7 +737,7 @@ namespace ObreRel.Tabs.Code
         {
             var dataView = CollectionViewSource.GetDefaultView(Sensors);
             dataView.SortDescriptions.Clear();
-            dataView.SortDescriptions.Add(new SortDescription("Version", ListSortDirection.Ascending));
+            dataView.SortDescriptions.Add(new SortDescription("DeviceTypeDescription", ListSortDirection.Ascending));
         }
         #endregion CmdSortByDeviceTypeDescription
 

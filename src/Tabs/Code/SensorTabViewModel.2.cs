@@ -15,25 +15,18 @@ namespace ObreRel.Tabs.Code
     /// View model for the sensor tab. It implements IValidatableObject, but Validate is an
     /// iterator, so the calls that discard its result never run any check.
     /// </summary>
-    public class SensorTabViewModel : ViewModelBase, IValidatableObject
+    public partial class SensorTabViewModel : ViewModelBase, IValidatableObject
     {
         // Model, ViewModels and non ObservableProperty variables
-        private SensorTabModel _model;
-        private MainWindowViewModel _mwvm;
         // BindingProperties (ObservableProperty)
         private List<string> _sensorCommandList = new List<string>();
         private string _selectedSensorCommand;
         private string _info;
-        private string _commandParam1;
-        private string _commandParam2;
-        private string _commandParam3;
-        private string _commandParam4 = "";
         private string _sensorManCode = "";
         private string _sensorSerialNr = "";
         private string _sensorDeviceType = "";
         private string _sensorProtocolVersion = "";
         private string _sensorKey = "";
-        private string _sensorResult = "";
         private bool _tskRunning;
         private string _btnLabelSensorConfigToDevice = "";
 
@@ -59,15 +52,6 @@ namespace ObreRel.Tabs.Code
             // Calling Validate without enumerating the result does nothing, because the method
             // body only runs as the sequence is consumed.
             Validate(null);
-        }
-
-        /// <summary>
-        /// Chains to the parameterless constructor, so the model and command list exist before the
-        /// main window view model is stored.
-        /// </summary>
-        public SensorTabViewModel(MainWindowViewModel vm) : this()
-        {
-            _mwvm = vm;
         }
 
         public string SelectedSensorCommand
@@ -206,11 +190,6 @@ namespace ObreRel.Tabs.Code
         {
             get { return _sensorKey; }
             set { SetProperty(ref _sensorKey, value); Validate(null); }
-        }
-        public string SensorResult
-        {
-            get { return _sensorResult; }
-            set { SetProperty(ref _sensorResult, value); }
         }
         public bool TskRunning
         {

@@ -24,22 +24,6 @@ namespace ObreRel.Tabs.Code
 
         #region ViewModel Constructors
         /// <summary>
-        /// This default constructor must exist for viewmodel instantiation in XAML
-        /// </summary>
-        public SensorTabViewModel()
-        {
-            // The model is given this instance so it can reset the parameters through the public
-            // setters.
-            _model = new SensorTabModel(this);
-            // The fields start as empty strings, not null, so bindings and validation see an empty
-            // value.
-            _commandParam1 = "";
-            _commandParam2 = "";
-            _commandParam3 = "";
-            _commandParam4 = "";
-        }
-
-        /// <summary>
         /// A constructor that can take the parrents ViewModel as input.
         /// </summary>
         /// <param name="vm"></param>
@@ -52,60 +36,6 @@ namespace ObreRel.Tabs.Code
 
 
         #region Properties
-        /// <summary>
-        /// Sensor manufacturer.
-        /// </summary>
-        public string CommandParam1
-        {
-            get { return _commandParam1; }
-
-            set
-            {
-                SetProperty(ref _commandParam1, value);
-                // Validation reruns on every change, so error state follows each edit.
-                Validate(null);                     // On property changes, make new validation during binding
-            }
-        }
-
-        /// <summary>
-        /// Serial number of sensor.
-        /// </summary>
-        public string CommandParam2
-        {
-            get { return _commandParam2; }
-            set
-            {
-                SetProperty(ref _commandParam2, value);
-                Validate(null);                     // On property changes, make new validation during binding
-            }
-        }
-
-        /// <summary>
-        /// Device type for sensor
-        /// </summary>
-        public string CommandParam3
-        {
-            get { return _commandParam3; }
-            set
-            {
-                SetProperty(ref _commandParam3, value);
-                Validate(null);                     // On property changes, make new validation during binding
-            }
-        }
-
-        /// <summary>
-        /// Device type version.
-        /// </summary>
-        public string CommandParam4
-        {
-            get { return _commandParam4; }
-            set
-            {
-                SetProperty(ref _commandParam4, value);
-                Validate(null);                     // On property changes, make new validation during binding
-            }
-        }
-
         /// <summary>
         /// Value set by the response from command 'LIST SENSORS'
         /// </summary>

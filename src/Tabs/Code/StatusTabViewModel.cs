@@ -40,6 +40,9 @@ namespace ObreRel.Tabs.Code
         public StatusTabViewModel(MainWindowViewModel vm, IDialogService dialogService) : this(dialogService)
         {
             _mwvm = vm;
+            // The tab lists, and gates Save on, the settings and versions that DeviceConfig reads.
+            Parameters = vm.DeviceConfig.Parameters;
+            Versions = vm.DeviceConfig.Versions;
         }
 
         public ObservableCollection<DeviceConfigParameter> Parameters
