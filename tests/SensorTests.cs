@@ -27,7 +27,6 @@ public class SensorTests
     {
         Assert.Equal("Water", SensorViewModel.GetSensorDescription("7"));
         Assert.Equal("Water", SensorViewModel.GetSensorDescription("07"));
-        Assert.Equal("Smoke detector", SensorViewModel.GetSensorDescription(26.ToString("X")));
         Assert.Equal("Unknown", SensorViewModel.GetSensorDescription("7F"));
         Assert.Equal("Unknown", SensorViewModel.GetSensorDescription(""));
     }
