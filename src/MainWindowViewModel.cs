@@ -13,7 +13,6 @@ namespace ObreRel;
 public class MainWindowViewModel : ViewModelBase
 {
     private readonly MainWindowModel _model;
-    private TelnetHandler _telnetDevice;
     private string _pageTitle = "";
     private RelayCommand _cmdConnect;
 
@@ -47,11 +46,7 @@ public class MainWindowViewModel : ViewModelBase
     /// <summary>
     /// The link to the gateway, made anew at each connect.
     /// </summary>
-    public TelnetHandler TelnetDevice
-    {
-        get { return _telnetDevice; }
-        private set { SetProperty(ref _telnetDevice, value); }
-    }
+    public TelnetHandler TelnetDevice { get; private set; }
 
     /// <summary>
     /// Shows the address of the connected gateway.
