@@ -40,9 +40,7 @@ namespace ObreRel.Tabs.Code {
             BtnLabelSendToDevice = "Send to device";
             BtnLabelCancel = "Cancel";
 
-            // Validate is an iterator, so this call returns a lazy sequence and runs none of its
-            // body unless enumerated.
-            Validate(null);  // to ensure commands are un-executable until a config file has been specified
+            Validate();  // to ensure commands are un-executable until a config file has been specified
         }
 
         /// <summary>
@@ -88,7 +86,7 @@ namespace ObreRel.Tabs.Code {
             get { return _cfgFileName; }
             set {
                 SetProperty(ref _cfgFileName, value);
-                Validate(null);   // update commands's ability to execute
+                Validate();   // update commands's ability to execute
             }
         }
 
@@ -112,7 +110,7 @@ namespace ObreRel.Tabs.Code {
             get { return _tskRunning; }
             set {
                 SetProperty(ref _tskRunning, value);
-                Validate(null);   // update commands's ability to execute
+                Validate();   // update commands's ability to execute
             }
         }
 

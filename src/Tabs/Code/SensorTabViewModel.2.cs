@@ -12,8 +12,8 @@ using ObreRel.Dialogs;
 namespace ObreRel.Tabs.Code
 {
     /// <summary>
-    /// View model for the sensor tab. It implements IValidatableObject, but Validate is an
-    /// iterator, so the calls that discard its result never run any check.
+    /// View model for the sensor tab. Its IValidatableObject rules are run by ViewModelBase's
+    /// Validate, which fills the errors the view shows.
     /// </summary>
     public partial class SensorTabViewModel : ViewModelBase, IValidatableObject
     {
@@ -49,9 +49,7 @@ namespace ObreRel.Tabs.Code
             // SET AUTO <device type> <protocol version>
             // CLEAR AUTO
             SelectedSensorCommand = SensorCommandList[0];
-            // Calling Validate without enumerating the result does nothing, because the method
-            // body only runs as the sequence is consumed.
-            Validate(null);
+            Validate();
         }
 
         public string SelectedSensorCommand
@@ -98,7 +96,7 @@ namespace ObreRel.Tabs.Code
                 // The stored selection is written after the parameter fields are updated, so
                 // bindings that react to the selection already see the new parameters.
                 SetProperty(ref _selectedSensorCommand, value);
-                Validate(null);
+                Validate();
             }
         }
         public string InfoField
@@ -169,32 +167,32 @@ namespace ObreRel.Tabs.Code
         public string SensorManCode
         {
             get { return _sensorManCode; }
-            set { SetProperty(ref _sensorManCode, value); Validate(null); }
+            set { SetProperty(ref _sensorManCode, value); Validate(); }
         }
         public string SensorSerialNr
         {
             get { return _sensorSerialNr; }
-            set { SetProperty(ref _sensorSerialNr, value); Validate(null); }
+            set { SetProperty(ref _sensorSerialNr, value); Validate(); }
         }
         public string SensorDeviceType
         {
             get { return _sensorDeviceType; }
-            set { SetProperty(ref _sensorDeviceType, value); Validate(null); }
+            set { SetProperty(ref _sensorDeviceType, value); Validate(); }
         }
         public string SensorProtocolVersion
         {
             get { return _sensorProtocolVersion; }
-            set { SetProperty(ref _sensorProtocolVersion, value); Validate(null); }
+            set { SetProperty(ref _sensorProtocolVersion, value); Validate(); }
         }
         public string SensorKey
         {
             get { return _sensorKey; }
-            set { SetProperty(ref _sensorKey, value); Validate(null); }
+            set { SetProperty(ref _sensorKey, value); Validate(); }
         }
         public bool TskRunning
         {
             get { return _tskRunning; }
-            set { SetProperty(ref _tskRunning, value); Validate(null); }
+            set { SetProperty(ref _tskRunning, value); Validate(); }
         }
         public string BtnLabelSensorConfigToDevice
         {

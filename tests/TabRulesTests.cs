@@ -1,0 +1,40 @@
+using ObreRel.Tabs.Code;
+using Xunit;
+
+namespace ObreRel.Tests;
+
+public class TabRulesTests
+{
+    [Fact]
+    public void SensorTabErrorsFollowItsFieldsForAddSensorOnly()
+    {
+        var vm = new SensorTabViewModel((MainWindowViewModel)null!);
+        vm.SelectedSensorCommand = "ADD SENSOR";
+
+        vm.SensorManCode = "ab";
+        vm.SensorSerialNr = "123";
+        Assert.True(vm.HasErrors);
+        Assert.Equal(new[] { "Manufacturer code has wrong format." }, vm.GetErrors(nameof(vm.SensorManCode)));
+        Assert.Equal(new[] { "SensorSerialNr code has wrong format." }, vm.GetErrors(nameof(vm.SensorSerialNr)));
+
+        vm.SensorManCode = "ABC";
+        vm.SensorSerialNr = "12345678";
+        Assert.False(vm.HasErrors);
+
+        vm.SensorManCode = "";
+        vm.SelectedSensorCommand = "CLEAR AUTO";
+        Assert.False(vm.HasErrors);
+        Assert.Null(vm.GetErrors(nameof(vm.SensorManCode)));
+    }
+
+    [Fact]
+    public void DownloadTabWantsAConfigFileUntilOneIsChosen()
+    {
+        var vm = new DownloadTabViewModel(null!);
+        Assert.Equal(new[] { "Config file must be set." }, vm.GetErrors(nameof(vm.ConfigFileName)));
+
+        vm.ConfigFileName = "gateway.cfg";
+        Assert.False(vm.HasErrors);
+        Assert.Null(vm.GetErrors(nameof(vm.ConfigFileName)));
+    }
+}
