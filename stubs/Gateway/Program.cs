@@ -1,7 +1,8 @@
 // Stand-in for the wireless M-Bus LAN gateway (a device, which is not rebuilt here). It listens on
-// 127.0.0.1 and speaks the gateway's telnet protocol as the program uses it (shared/NOTES.md): one
-// connection at a time, a password login, the network settings, the sensor list, auto search, the
-// password, reboot and logout. Everything lives in memory and is lost when it stops.
+// its IP setting (127.0.0.1 at start, a saved new one after the session that saved it) and speaks
+// the gateway's telnet protocol as the program uses it (shared/NOTES.md): one connection at a time,
+// a password login, the network settings, the sensor list, auto search, the password, reboot and
+// logout. Everything lives in memory and is lost when it stops.
 //
 // Start: dotnet run --project stubs/Gateway -- <port> <password>
 using System.Net;
@@ -45,9 +46,10 @@ class Gateway
 
     public void Listen(int port)
     {
-        var listener = new TcpListener(IPAddress.Loopback, port);
+        string address = _settings["IP"];
+        var listener = new TcpListener(IPAddress.Parse(address), port);
         listener.Start();
-        Console.WriteLine($"Gateway stand-in listening on 127.0.0.1:{port}");
+        Console.WriteLine($"Gateway stand-in listening on {address}:{port}");
         while (true)
         {
             using TcpClient client = listener.AcceptTcpClient();
@@ -61,6 +63,23 @@ class Gateway
                 // The program dropped the link.
             }
             Console.WriteLine("disconnected");
+
+            // Like the gateway, come back at a newly saved IP address once the session has ended.
+            if (_savedSettings["IP"] != address)
+            {
+                try
+                {
+                    var moved = new TcpListener(IPAddress.Parse(_savedSettings["IP"]), port);
+                    moved.Start();
+                    listener.Stop();
+                    (listener, address) = (moved, _savedSettings["IP"]);
+                    Console.WriteLine($"listening on {address}:{port}");
+                }
+                catch (Exception e) when (e is FormatException or SocketException)
+                {
+                    Console.WriteLine($"cannot listen on {_savedSettings["IP"]}: {e.Message}; staying on {address}");
+                }
+            }
         }
     }
 
