@@ -8,7 +8,7 @@ public class TabRulesTests
     [Fact]
     public void SensorTabErrorsFollowItsFieldsForAddSensorOnly()
     {
-        var vm = new SensorTabViewModel((MainWindowViewModel)null!);
+        var vm = new SensorTabViewModel(null!);
         vm.SelectedSensorCommand = "ADD SENSOR";
 
         vm.SensorManCode = "ab";

@@ -65,19 +65,20 @@ class Gateway
             Console.WriteLine("disconnected");
 
             // Like the gateway, come back at a newly saved IP address once the session has ended.
-            if (_savedSettings["IP"] != address)
+            string saved = _savedSettings["IP"];
+            if (saved != address)
             {
                 try
                 {
-                    var moved = new TcpListener(IPAddress.Parse(_savedSettings["IP"]), port);
+                    var moved = new TcpListener(IPAddress.Parse(saved), port);
                     moved.Start();
                     listener.Stop();
-                    (listener, address) = (moved, _savedSettings["IP"]);
+                    (listener, address) = (moved, saved);
                     Console.WriteLine($"listening on {address}:{port}");
                 }
                 catch (Exception e) when (e is FormatException or SocketException)
                 {
-                    Console.WriteLine($"cannot listen on {_savedSettings["IP"]}: {e.Message}; staying on {address}");
+                    Console.WriteLine($"cannot listen on {saved}: {e.Message}; staying on {address}");
                 }
             }
         }

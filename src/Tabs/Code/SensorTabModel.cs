@@ -21,7 +21,7 @@ namespace ObreRel.Tabs.Code
         public void ResetCommandParams()
         {
             // Goes through the properties rather than the fields, so each reset raises change
-            // notification and reruns Validate.
+            // notification for the value and its ShowParam flag.
             _tabViewModel.CommandParam1 = "";           // 1st command parameters
             _tabViewModel.CommandParam2 = "";           // 2nd command parameter
             _tabViewModel.CommandParam3 = "";           // 3rd command parameter
