@@ -26,6 +26,13 @@ public sealed class FirmwareUpdateTests : IDisposable
             Thread.Sleep(50);
     }
 
+    private static string Read(Stream link, int count)
+    {
+        var bytes = new byte[count];
+        Assert.True(Task.Run(() => link.ReadExactly(bytes)).Wait(TimeSpan.FromSeconds(5)));
+        return string.Concat(bytes.Select(b => (char)b));
+    }
+
     [Fact]
     public async Task MainBoardFirmwareIsUploadedOverTheSerialCable()
     {
@@ -46,6 +53,40 @@ public sealed class FirmwareUpdateTests : IDisposable
         await device.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.Equal(File.ReadAllBytes(file), bootloader.Blocks.SelectMany(b => b).ToArray());
         Assert.All(bootloader.Blocks, b => Assert.True(b.Length <= 128));
+
+        // Disconnect and connect again: the same file is uploaded whole once more.
+        vm.CmdConnect.Execute(null);
+        vm.CmdConnect.Execute(null);
+        var again = new Bootloader(cable.Master, Bootloader.MainBoard);
+        device = Task.Run(again.Run);
+        WaitFor(() => vm.ConnectionState == "Upgrade successful");
+
+        Assert.Equal("Upgrade successful", vm.ConnectionState);
+        await device.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(File.ReadAllBytes(file), again.Blocks.SelectMany(b => b).ToArray());
+        vm.CmdClose.Execute(null);
+    }
+
+    [Fact]
+    public void ARepeatedStartSequenceAndASplitReplyKeepTheUploadInStep()
+    {
+        using var cable = new PseudoTerminal();
+        var vm = new FirmwareUpdateViewModel(new DialogService())
+        {
+            FilePath = FirmwareFile("C4_main_upgrade.bin", 300), SelectedDevice = MainBoard, SelectedPort = cable.SlavePath,
+        };
+        vm.CmdConnect.Execute(null);
+
+        // The start sequence twice in one write is answered once.
+        byte[] start = { (byte)'~', 0xF2, 0x03, Bootloader.MainBoard, (byte)'D' };
+        cable.Master.Write([.. start, .. start]);
+        Assert.Equal("0 ", Read(cable.Master, 2));
+
+        // An acknowledgement that arrives in two parts is joined.
+        cable.Master.Write([20]);
+        Thread.Sleep(300);
+        cable.Master.Write([16]);
+        Assert.Equal("V0000 ", Read(cable.Master, 6));
         vm.CmdClose.Execute(null);
     }
 

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using ObreRel.Dialogs.Code;
 using Xunit;
 
@@ -38,19 +39,23 @@ public class SensorTests
         var vm = new SetKeyDialogViewModel(sensor);
         int closeRequests = 0;
         vm.RequestClose += () => closeRequests++;
+        var changed = new List<string>();
+        ((INotifyPropertyChanged)vm).PropertyChanged += (_, e) => changed.Add(e.PropertyName);
 
         Assert.False(vm.CmdSetKey.CanExecute(null));
         vm.SensorKey = "0011";
         Assert.False(vm.CmdSetKey.CanExecute(null));
         vm.SensorKey = Key;
         Assert.True(vm.CmdSetKey.CanExecute(null));
+        Assert.Contains(nameof(vm.SensorKey), changed);
 
         vm.CmdSetKey.Execute(null);
         Assert.Equal(Key, sensor.Key);
         Assert.Equal(1, closeRequests);
 
+        // Cancelling leaves the key the sensor has.
         vm.CmdClose.Execute(null);
-        Assert.Equal("", sensor.Key);
+        Assert.Equal(Key, sensor.Key);
         Assert.Equal(2, closeRequests);
     }
 

@@ -234,8 +234,8 @@ namespace ObreRel.Dialogs.Code
             return true;
         }
         /// <summary>
-        /// File content is read twice, once for display and once for parsing. A read failure on the
-        /// second read is not caught here and would escape the command.
+        /// File content is read twice, once for display and once for parsing. A file that cannot be
+        /// read shows the error in place of its content and yields no sensors.
         /// </summary>
         private void SelectFileCmdExecute()
         {
@@ -246,18 +246,19 @@ namespace ObreRel.Dialogs.Code
             if (openFileDialog.ShowDialog() == true)
             {
                 FilePath = openFileDialog.FileName;
+                var sensors = new List<SensorViewModel>();
                 try
                 {
                     FileContent = File.ReadAllText(FilePath);
+                    sensors = ParseSensorsFromFile(openFileDialog.FileName);
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     FileContent = "Error reading file: " + ex.Message;
                 }
 
                 // The earlier list is replaced, not merged, so picking a file that has no valid
                 // lines empties the list and the count becomes zero.
-                var sensors = ParseSensorsFromFile(openFileDialog.FileName);
                 SensorsInFile.Clear();
                 foreach (var sensor in sensors)
                 {
@@ -281,13 +282,13 @@ namespace ObreRel.Dialogs.Code
 
         /// <summary>
         /// The manual sensor and the file sensors are both sent when both are present. The manual
-        /// part runs only when a serial number is entered, regardless of other field errors. Each
-        /// send waits for the gateway to answer "ADDED".
+        /// part runs only when a serial number is entered and the manual fields have no errors.
+        /// Each send waits for the gateway to answer "ADDED".
         /// </summary>
         private void AddCmdExecute()
         {
             string sendCommandString;
-            if (SensorSerialNr != "")
+            if (SensorSerialNr != "" && !HasErrors)
             {
                 sendCommandString = string.Format("ADD SENSOR {0} {1} {2} {3} {4}", SensorManCode, SensorSerialNr, SensorDeviceType, SensorProtocolVersion, SensorKey);
                 if (telnetDevice.SendCommandReceiveUntil(sendCommandString, "ADDED").Contains("ADDED"))
@@ -444,9 +445,7 @@ namespace ObreRel.Dialogs.Code
 
             if (!string.IsNullOrEmpty(SensorKey))
             {
-                // This pattern is not anchored, so a longer value containing a 32-hex run between
-                // word boundaries still passes.
-                if (!new Regex(@"\b[a-fA-F0-9]{32}\b").IsMatch(SensorKey))
+                if (!new Regex(@"^[a-fA-F0-9]{32}$").IsMatch(SensorKey))
                 {
                     yield return new ValidationResult("Key has wrong format.", new[] { nameof(SensorKey) });
                 }

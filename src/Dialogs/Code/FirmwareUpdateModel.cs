@@ -27,8 +27,7 @@ namespace ObreRel.Dialogs.Code
         private SerialPort _port;
 
         /// <summary>
-        /// Starts at 0, and no code shown resets it, so a second upload on the same instance starts
-        /// from the last state reached.
+        /// Starts at 0, and ConnectToPort resets it, so each upload starts from the device identity.
         /// </summary>
         private int uppgradeStatus;
         private int writePos = 0;
@@ -59,6 +58,11 @@ namespace ObreRel.Dialogs.Code
         /// </summary>
         internal void ConnectToPort(string selectedPort)
         {
+            // A new upload starts from the device identity, with an empty buffer and the file
+            // opened again from its start.
+            uppgradeStatus = 0;
+            writePos = 0;
+            CheckFileForDevice();
             _port = new SerialPort(selectedPort);
             _port.DataReceived += SerialTransport_DataReceived;
 
@@ -111,9 +115,10 @@ namespace ObreRel.Dialogs.Code
         }
 
         /// <summary>
-        /// Received bytes are copied to the current write position, but writePos is never advanced,
-        /// so each batch overwrites the buffer from the start. Bytes past the 200-byte buffer are
-        /// dropped.
+        /// Received bytes are appended at writePos, so a reply split across reads is joined. Each
+        /// command sent resets writePos, and the scans look only at the bytes before it, so they
+        /// see only the reply to the last command and stop at its first match. Bytes past the
+        /// 200-byte buffer are dropped.
         /// </summary>
         private void ReceivedTransportData(SerialPort serialPort, byte[] buf)
         {
@@ -125,6 +130,7 @@ namespace ObreRel.Dialogs.Code
             // kopiera data comets buffer till vår egen
             int count = Math.Max(0, Math.Min(buf.Length, uart_buffer.Length - writePos));
             Array.Copy(buf, 0, uart_buffer, writePos, count);
+            writePos += count;
 
 
             if (uppgradeStatus == 0)
@@ -132,7 +138,7 @@ namespace ObreRel.Dialogs.Code
                 // The identity frame is '~', 0xF2, 3, a device byte and 'D'. The device byte must
                 // be 3 for the main board or 4 for the shield, matching the SelectedDevice string
                 // exactly.
-                for (int i = 0; i < uart_buffer.Length - 4; i++)
+                for (int i = 0; i < writePos - 4; i++)
                 {
                     if ((uart_buffer[i] == '~') && (uart_buffer[i + 1] == 0xF2) && (uart_buffer[i + 2] == 3) && (uart_buffer[i + 4] == 'D'))
                     {
@@ -141,8 +147,8 @@ namespace ObreRel.Dialogs.Code
                         {
                             uppgradeStatus = 1;
                             _vm.ConnectionState = "Upgrade started";
-                            // Task.Delay is not awaited here, so no pause actually occurs.
-                            Task.Delay(500);
+                            // Pauses before the start command.
+                            Task.Delay(500).Wait();
 
 
                             byte[] cmd_start_firmware = new byte[2] { (byte)'0', (byte)' ' };
@@ -170,9 +176,7 @@ namespace ObreRel.Dialogs.Code
             }
             else if (uppgradeStatus == 1)
             {
-                // Old bytes stay in the buffer after each step, so these scans can match stale
-                // data from a previous reply.
-                for (int i = 0; i < uart_buffer.Length - 1; i++)
+                for (int i = 0; i < writePos - 1; i++)
                 {
                     if ((uart_buffer[i] == 20) && (uart_buffer[i + 1] == 16))
                     {
@@ -186,7 +190,7 @@ namespace ObreRel.Dialogs.Code
             }
             else if (uppgradeStatus == 2)
             {
-                for (int i = 0; i < uart_buffer.Length - 2; i++)
+                for (int i = 0; i < writePos - 2; i++)
                 {
                     if ((uart_buffer[i] == 20) && (uart_buffer[i + 1] == 30) && (uart_buffer[i + 2] == 16))
                     {
@@ -200,7 +204,7 @@ namespace ObreRel.Dialogs.Code
             }
             else if (uppgradeStatus == 3)
             {
-                for (int i = 0; i < uart_buffer.Length - 1; i++)
+                for (int i = 0; i < writePos - 1; i++)
                 {
                     if ((uart_buffer[i] == 20) && (uart_buffer[i + 1] == 16))
                     {
@@ -212,6 +216,8 @@ namespace ObreRel.Dialogs.Code
                         int nbr = fs.Read(firmware_data, 0, 128);
                         if (nbr == 0)
                         {
+                            // The whole file is sent, so it is released here.
+                            fs.Dispose();
                             uppgradeStatus = 4;
                             writePos = 0;
                         }
@@ -245,7 +251,7 @@ namespace ObreRel.Dialogs.Code
             }
             else if (uppgradeStatus == 5)
             {
-                for (int i = 0; i < uart_buffer.Length - 1; i++)
+                for (int i = 0; i < writePos - 1; i++)
                 {
                     if ((uart_buffer[i] == 20) && (uart_buffer[i + 1] == 16))
                     {
@@ -268,11 +274,12 @@ namespace ObreRel.Dialogs.Code
 
         /// <summary>
         /// Returns an empty string on success, with fs left open for the upload, or an error text
-        /// otherwise. A second call opens another stream without closing the first.
+        /// otherwise. A second call closes the stream the first one opened.
         /// </summary>
         internal string CheckFileForDevice()
         {
             string result;
+            fs?.Dispose();
             if (File.Exists(FilePath) == false)
             {
                 result = "File not found: " + FilePath;

@@ -32,10 +32,9 @@ namespace ObreRel.Dialogs.Code
         public string? SensorKey { get { return _sensorKey; } set { SetProperty(ref _sensorKey, value); Validate(); } }
 
         /// <summary>
-        /// Exactly 32 hex digits bounded by word boundaries; since IsMatch searches, a longer text
-        /// containing such a 32-digit word also matches.
+        /// Exactly 32 hex digits and nothing else.
         /// </summary>
-        private string sensorKeyPattern = @"\b[a-fA-F0-9]{32}\b";
+        private string sensorKeyPattern = @"^[a-fA-F0-9]{32}$";
         #endregion
 
         #region Constructors
@@ -54,7 +53,6 @@ namespace ObreRel.Dialogs.Code
         
         #region Commands
         public event Action? RequestClose;
-        public event PropertyChangedEventHandler? PropertyChanged;
         #endregion
 
         #region Save
@@ -94,8 +92,7 @@ namespace ObreRel.Dialogs.Code
 
         private void CloseCmdExecute()
         {
-            // Cancelling clears any key the sensor already had rather than leaving it unchanged.
-            Sensor.Key = "";
+            // Cancelling leaves the sensor's key unchanged.
             RequestClose?.Invoke();
         }
 
