@@ -92,23 +92,26 @@ namespace ObreRel
         //      the received response
         public string ReadResponse(int timeoutMs = 2000)
         {
-            // The timeout is an idle timeout. It restarts after every line, so a device that keeps
+            // The timeout is an idle timeout. It restarts after every read, so a device that keeps
             // sending is read until it pauses for timeoutMs. With 2000 ms and a line every 500 ms,
             // reading goes on until 2000 ms pass with nothing new.
             var response = new StringBuilder();
             var startTime = Stopwatch.StartNew();
+            byte[] buffer = new byte[1024];
 
             while (startTime.ElapsedMilliseconds < timeoutMs)
             {
                 if (_stream.DataAvailable)
                 {
-                    var line = _reader.ReadLine();
+                    // Everything that arrived is taken from the stream, so no line of a packet is
+                    // left behind where DataAvailable cannot see it.
+                    int read = _stream.Read(buffer, 0, buffer.Length);
 
-                    // Null means the peer closed the stream.
-                    if (line == null)
+                    // Zero means the peer closed the stream.
+                    if (read == 0)
                         break;
 
-                    response.AppendLine(line);
+                    response.Append(Encoding.ASCII.GetString(buffer, 0, read));
                     startTime.Restart();
                 }
                 else
@@ -139,14 +142,15 @@ namespace ObreRel
             // the calling thread is not blocked.
             var buffer = new StringBuilder();
             var timer = Stopwatch.StartNew();
+            byte[] bytes = new byte[1024];
 
             while (timer.ElapsedMilliseconds < timeoutMs)
             {
                 if (_stream.DataAvailable)
                 {
-                    string line = await _reader.ReadLineAsync();
-                    if (line == null) break;
-                    buffer.AppendLine(line);
+                    int read = await _stream.ReadAsync(bytes, 0, bytes.Length);
+                    if (read == 0) break;
+                    buffer.Append(Encoding.ASCII.GetString(bytes, 0, read));
                     timer.Restart();                    // neue Daten → Timer neu starten
                 }
                 else

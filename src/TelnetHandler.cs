@@ -108,7 +108,8 @@ namespace ObreRel
         //     Connect to the device provided in received ipAddress
         public int Connect()
         {
-            // A new socket is created on every call and replaces Client.
+            // A new socket is created on every call and replaces Client, which is released first.
+            Client?.Dispose();
             Client = new Socket(IpEndPoint.AddressFamily,
                 SocketType.Stream,
                 ProtocolType.Tcp);
@@ -761,7 +762,7 @@ namespace ObreRel
             }
             if (command == "LOGOUT")
             {
-                Task.Delay(10);
+                System.Threading.Thread.Sleep(10);
             }
             // LOGOUT and SAVE SETTINGS get no read and return an empty string. Other commands get
             // one Receive of up to 1024 bytes, and a timeout yields an empty string.
@@ -796,7 +797,7 @@ namespace ObreRel
                 line += "\n";
             }
 
-            byte[] sendbytes = Encoding.UTF8.GetBytes(line + "\n");
+            byte[] sendbytes = Encoding.UTF8.GetBytes(line);
             var er = 1;
 
             Clean();

@@ -188,8 +188,9 @@ namespace ObreRel
                 // Exclude selection of properties which are wanted to exclude from validation
                 if (excludeProperies != null)
                 {
-                    // Only the first member name of each result is checked against the exclusions.
-                    validationResults = validationResults.Where(r => !excludeProperies.Contains(r.MemberNames.First())).ToList();
+                    // Only the first member name of each result is checked against the exclusions; a
+                    // result without member names is kept.
+                    validationResults = validationResults.Where(r => !excludeProperies.Contains(r.MemberNames.FirstOrDefault())).ToList();
                 }
 
                 HandleValidationResults(validationResults);

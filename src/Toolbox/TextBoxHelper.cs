@@ -50,24 +50,24 @@ namespace ObreRel.Toolbox {
         }
 
         /// <summary>
-        /// A TextBox shows its hint as real Text in gray, so its Text equals the placeholder while
-        /// empty and unfocused.
+        /// A TextBox shows its hint in gray on its background while empty and unfocused, so its
+        /// Text stays empty.
         /// </summary>
         private static void ShowPlaceholder(object sender, RoutedEventArgs e) {
             if (sender is TextBox textBox && string.IsNullOrEmpty(textBox.Text)) {
-                textBox.Text = GetPlaceholder(textBox);
-                textBox.Foreground = Brushes.Gray;
+                textBox.Background = new VisualBrush(new TextBlock { Text = GetPlaceholder(textBox), Foreground = Brushes.Gray }) {
+                    Stretch = Stretch.None,
+                    AlignmentX = AlignmentX.Left
+                };
             }
         }
 
         /// <summary>
-        /// Clearing happens only when Text exactly matches the placeholder, so typed text identical
-        /// to the hint is also cleared on focus.
+        /// The hint is removed on focus, so typing starts on the normal background.
         /// </summary>
         private static void RemovePlaceholder(object sender, RoutedEventArgs e) {
-            if (sender is TextBox textBox && textBox.Text == GetPlaceholder(textBox)) {
-                textBox.Text = "";
-                textBox.Foreground = Brushes.Black;
+            if (sender is TextBox textBox) {
+                textBox.ClearValue(Control.BackgroundProperty);
             }
         }
 
