@@ -9,7 +9,12 @@ public class TabRulesTests
     public void SensorTabErrorsFollowItsFieldsForAddSensorOnly()
     {
         var vm = new SensorTabViewModel(null!);
+        vm.SelectedSensorCommand = "DELETE SENSOR";
+        Assert.Equal("DELETE SENSOR <man code> <serial nbr>", vm.InfoField);
+        Assert.Equal(("Manufacturer code", "Serial number"), (vm.CommandParam1, vm.CommandParam2));
+        Assert.False(vm.ShowParam3 || vm.ShowParam4);
         vm.SelectedSensorCommand = "ADD SENSOR";
+        Assert.True(vm.ShowParam1 && vm.ShowParam2 && vm.ShowParam3 && vm.ShowParam4);
 
         vm.SensorManCode = "ab";
         vm.SensorSerialNr = "123";

@@ -72,11 +72,11 @@ namespace ObreRel.Tabs.Code {
                             CommandParam1 = "Set the gateway IP";
                             break;
                         }
-                    case "Get gateway": {
+                    case "GET GW": {
                             InfoField = "Hello :)";
                             break;
                         }
-                    case "Set in port": {
+                    case "SET IN PORT": {
                             InfoField = "Hello :)";
                             break;
                         }
@@ -153,10 +153,10 @@ namespace ObreRel.Tabs.Code {
             }
         }
         /// <summary>
-        /// True only when all four parameters are non-blank; a command with one to three hints
-        /// yields false.
+        /// True when at least one parameter is non-blank, so a command with one to four hints
+        /// shows the box.
         /// </summary>
-        public bool ShowParamBox => ShowParam1 && ShowParam2 && ShowParam3 && ShowParam4;
+        public bool ShowParamBox => ShowParam1 || ShowParam2 || ShowParam3 || ShowParam4;
 
         public bool ShowParam1 => !string.IsNullOrWhiteSpace(_commandParam1);
         public bool ShowParam2 => !string.IsNullOrWhiteSpace(_commandParam2);

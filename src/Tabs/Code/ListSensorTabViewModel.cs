@@ -55,7 +55,7 @@ namespace ObreRel.Tabs.Code
             BtnLabelListSensor = "Update list";
             // The && in Validate reads TskRunning first. TskRunning is false here, so _mwvm, which
             // this constructor leaves unset, is not touched.
-            Validate(null);                         // initial validate with bindings
+            Validate();                             // initial validate with bindings
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace ObreRel.Tabs.Code
             set 
             { 
                 SetProperty(ref _tskRunning, value);
-                Validate(null); // On property changes, make new validation during binding
+                Validate(); // On property changes, make new validation during binding
             }
         }
 
@@ -595,15 +595,19 @@ namespace ObreRel.Tabs.Code
         private void AutoSearchCmdExecute()
         {
             // SendCommand is synchronous, so the flag is only raised for the duration of this
-            // call.
+            // call, and the finally block lowers it even when the command fails.
             TskRunning = true;
 
-            // Use the set function for the paramiter
-            if ( AutoSearchActive ) _mwvm.TelnetDevice.SendCommand("SET AUTO Y");
-            else _mwvm.TelnetDevice.SendCommand("SET AUTO N");
-
-
-            TskRunning = false;
+            try
+            {
+                // Use the set function for the paramiter
+                if ( AutoSearchActive ) _mwvm.TelnetDevice.SendCommand("SET AUTO Y");
+                else _mwvm.TelnetDevice.SendCommand("SET AUTO N");
+            }
+            finally
+            {
+                TskRunning = false;
+            }
         }
         #endregion AutoSearchCommand
 

@@ -42,10 +42,10 @@ namespace ObreRel.Tabs.Code
             SensorCommandList.Add("SET AUTO");
             SensorCommandList.Add("CLEAR AUTO");
             // ADD SENSOR <man code> <serial nbr> <device type> <protocol version> <key>
-            // LIST SENSOR
+            // LIST SENSOR <man code> <serial nbr>
             // NUMBER OF SENSORS
             // CLEAR ALL SENSORS
-            // DELETE SENSOR <serial nbr>
+            // DELETE SENSOR <man code> <serial nbr>
             // SET AUTO <device type> <protocol version>
             // CLEAR AUTO
             SelectedSensorCommand = SensorCommandList[0];
@@ -61,29 +61,32 @@ namespace ObreRel.Tabs.Code
                 // Parameters are cleared first, so a selection that sets no parameter leaves every
                 // parameter field hidden.
                 _model.ResetCommandParams();
-                // The cases match labels that SensorCommandList never holds, so every entry added
-                // in the constructor falls through to the default text.
+                // The cases match the entries of SensorCommandList, each with the parameters its
+                // command takes, as listed in the constructor and checked by Validate.
                 switch (value)
                 {
-                    case "Set IP":
-                        InfoField = "Set the IP for stuff and things.";
-                        CommandParam1 = "Set the IP";
-                        CommandParam2 = "Ask Alex if he likes this";
-                        CommandParam3 = "Enter the serial number";
-                        CommandParam4 = "Enter the serial number AGAIN";
+                    case "ADD SENSOR":
+                        InfoField = "ADD SENSOR <man code> <serial nbr> <device type> <protocol version> <key>";
+                        CommandParam1 = "Manufacturer code";
+                        CommandParam2 = "Serial number";
+                        CommandParam3 = "Device type";
+                        CommandParam4 = "Protocol version";
                         break;
-                    case "Get IP":
-                        InfoField = "Get the IP";
+                    case "LIST SENSOR":
+                    case "DELETE SENSOR":
+                        InfoField = value + " <man code> <serial nbr>";
+                        CommandParam1 = "Manufacturer code";
+                        CommandParam2 = "Serial number";
                         break;
-                    case "Set gateway IP (?)":
-                        InfoField = "Hello :)";
-                        CommandParam1 = "Set the gateway IP";
+                    case "SET AUTO":
+                        InfoField = "SET AUTO <device type> <protocol version>";
+                        CommandParam3 = "Device type";
+                        CommandParam4 = "Protocol version";
                         break;
-                    case "Get gateway":
-                        InfoField = "Hello :)";
-                        break;
-                    case "Set in port":
-                        InfoField = "Hello :)";
+                    case "NUMBER OF SENSORS":
+                    case "CLEAR ALL SENSORS":
+                    case "CLEAR AUTO":
+                        InfoField = value;
                         break;
                     default:
                         InfoField = "Error: 404, please contact the awesome Velsavo support desk";
@@ -156,10 +159,9 @@ namespace ObreRel.Tabs.Code
             }
         }
         /// <summary>
-        /// True only when all four parameters hold non-whitespace text. A single empty one hides
-        /// the box.
+        /// True when at least one parameter holds non-whitespace text.
         /// </summary>
-        public bool ShowParamBox => ShowParam1 && ShowParam2 && ShowParam3 && ShowParam4;
+        public bool ShowParamBox => ShowParam1 || ShowParam2 || ShowParam3 || ShowParam4;
         public bool ShowParam1 => (!string.IsNullOrWhiteSpace(_commandParam1));
         public bool ShowParam2 => (!string.IsNullOrWhiteSpace(_commandParam2));
         public bool ShowParam3 => (!string.IsNullOrWhiteSpace(_commandParam3));
