@@ -311,9 +311,9 @@ public class DeviceConfigViewModel : ViewModelBase
             // Clears pending input first so a reply is not mixed with earlier output.
             TelnetDevice.Clean();
             string strCommand = "GET IP\n";
-            string[] strsPlit = TelnetDevice.SendCommand(strCommand).Split('\r');
+            string[] strSplit = TelnetDevice.SendCommand(strCommand).Split('\r');
 
-            IpAddress = strsPlit[0];
+            IpAddress = strSplit[0];
 
             // The "(*)" in this name is what UpdateAllConfig checks to decide on saving and
             // reconnecting; renaming the row changes that behaviour.
@@ -328,9 +328,9 @@ public class DeviceConfigViewModel : ViewModelBase
 
 
             strCommand = "GET GW\n";
-            strsPlit = TelnetDevice.SendCommand(strCommand).Split('\r');
+            strSplit = TelnetDevice.SendCommand(strCommand).Split('\r');
 
-            GwAddress = strsPlit[0];
+            GwAddress = strSplit[0];
 
             removeParameterIfExist("GW address");
             addParameter(new DeviceConfigParameter()
@@ -343,9 +343,9 @@ public class DeviceConfigViewModel : ViewModelBase
 
 
             strCommand = "GET MASK\n";
-            strsPlit = TelnetDevice.SendCommand(strCommand).Split('\r');
+            strSplit = TelnetDevice.SendCommand(strCommand).Split('\r');
 
-            NwMask = strsPlit[0];
+            NwMask = strSplit[0];
             removeParameterIfExist("NW mask");
             addParameter(new DeviceConfigParameter()
             {
@@ -356,9 +356,9 @@ public class DeviceConfigViewModel : ViewModelBase
             });
 
             strCommand = "GET MAC\n";
-            strsPlit = TelnetDevice.SendCommand(strCommand).Split('\r');
+            strSplit = TelnetDevice.SendCommand(strCommand).Split('\r');
 
-            MacAddress = strsPlit[0];
+            MacAddress = strSplit[0];
             // MAC gets no CmdString and is read-only, so UpdateAllConfig never sends it.
             removeParameterIfExist("MAC");
             addParameter(new DeviceConfigParameter()
@@ -370,9 +370,9 @@ public class DeviceConfigViewModel : ViewModelBase
             });
 
             strCommand = "GET IN PORT\n";
-            strsPlit = TelnetDevice.SendCommand(strCommand).Split('\r');
+            strSplit = TelnetDevice.SendCommand(strCommand).Split('\r');
 
-            UdpInPort = strsPlit[0];
+            UdpInPort = strSplit[0];
             removeParameterIfExist("UDP/TCP in port");
             addParameter(new DeviceConfigParameter()
             {
@@ -384,9 +384,9 @@ public class DeviceConfigViewModel : ViewModelBase
 
 
             strCommand = "GET OUT PORT\n";
-            strsPlit = TelnetDevice.SendCommand(strCommand).Split('\r');
+            strSplit = TelnetDevice.SendCommand(strCommand).Split('\r');
 
-            UdpOutPort = strsPlit[0];
+            UdpOutPort = strSplit[0];
             removeParameterIfExist("UDP out port");
             addParameter(new DeviceConfigParameter()
             {

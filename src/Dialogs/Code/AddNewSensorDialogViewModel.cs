@@ -13,7 +13,7 @@ using System.Windows.Input;
 
 namespace ObreRel.Dialogs.Code
 {
-    /// <seealso cref="ObreRel.Code.BaseClasses.ViewModelBase" />
+    /// <seealso cref="ObreRel.ViewModelBase" />
     /// <seealso cref="System.ComponentModel.INotifyPropertyChanged" />
     /// <seealso cref="System.ComponentModel.DataAnnotations.IValidatableObject" />
     public class AddNewSensorDialogViewModel : ViewModelBase, INotifyPropertyChanged, IValidatableObject

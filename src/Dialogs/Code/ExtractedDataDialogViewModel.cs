@@ -6,7 +6,7 @@ using System.Windows.Input;
 
 namespace ObreRel.Dialogs.Code
 {
-    /// <seealso cref="ObreRel.Code.BaseClasses.ViewModelBase" />
+    /// <seealso cref="ObreRel.ViewModelBase" />
     /// <seealso cref="System.ComponentModel.INotifyPropertyChanged" />
     public class ExtractedDataDialogViewModel : ViewModelBase, INotifyPropertyChanged
     {

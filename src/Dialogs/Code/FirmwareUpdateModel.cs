@@ -228,11 +228,11 @@ namespace ObreRel.Dialogs.Code
                             cmd_write[1] = 0;
                             cmd_write[2] = (byte)nbr;
                             cmd_write[3] = (byte)'F';
-                            byte[] semi_colon = new byte[1];
-                            semi_colon[0] = (byte)' ';
+                            byte[] space = new byte[1];
+                            space[0] = (byte)' ';
                             _port.Write(cmd_write, 0, 4);
                             _port.Write(firmware_data, 0, nbr);
-                            _port.Write(semi_colon, 0, 1);
+                            _port.Write(space, 0, 1);
                             writePos = 0;
 
                             uppgradeStatus = 3;

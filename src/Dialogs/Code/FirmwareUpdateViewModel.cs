@@ -13,7 +13,7 @@ namespace ObreRel.Dialogs.Code
     /// </summary>
     public class FirmwareUpdateViewModel : ViewModelBase, IValidatableObject, INotifyPropertyChanged
     {
-        private List<string> _list = new List<string>();
+        private List<string> _devices = new List<string>();
         private readonly IDialogService _dialogService;
         private List<string>? _ports;
         FirmwareUpdateModel? _model;
@@ -135,18 +135,18 @@ namespace ObreRel.Dialogs.Code
         // device names
         public List<string> Devices
         {
-            get { return _list; }
-            set { SetProperty(ref _list, value); }
+            get { return _devices; }
+            set { SetProperty(ref _devices, value); }
         }
 
         // User has selected device
-        private string? _selectedDevices;
+        private string? _selectedDevice;
         public string? SelectedDevice
         {
-            get { return _selectedDevices; }
+            get { return _selectedDevice; }
             set
             {
-                SetProperty(ref _selectedDevices, value);
+                SetProperty(ref _selectedDevice, value);
                 // The model receives the device before UpdateStatus and the info text change, so
                 // it always reflects the current selection.
                 _model.SelectedDevice = value;

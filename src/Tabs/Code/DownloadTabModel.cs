@@ -5,10 +5,7 @@ namespace ObreRel.Tabs.Code {
     /// M of MVVM model for the DownloadTab.
     /// </summary>
     public class DownloadTabModel {
-        /// <summary>
-        /// Despite its name this field holds the owning view model.
-        /// </summary>
-        private DownloadTabViewModel _model;
+        private DownloadTabViewModel _viewModel;
         private MainWindowViewModel _mwvm;
         private bool _socketFound;
 
@@ -18,7 +15,7 @@ namespace ObreRel.Tabs.Code {
         /// <param name="vm">The ViewModel managing this model.</param>
         public DownloadTabModel(DownloadTabViewModel vm) {
             // _mwvm is never assigned in this class, so it stays null.
-            _model = vm;
+            _viewModel = vm;
         }
 
         /// <summary>

@@ -493,7 +493,7 @@ namespace ObreRel.Tabs.Code
 
         #region ListSensorsCommand
 
-        private RelayCommand _listSensorCommandExecute;
+        private RelayCommand _cmdListSensors;
         /// <summary>
         /// Apple the command to the property.
         /// </summary>
@@ -502,7 +502,7 @@ namespace ObreRel.Tabs.Code
             get
             {
                 // Built lazily once, so every binding shares the same command instance.
-                return _listSensorCommandExecute ?? (_listSensorCommandExecute = new RelayCommand(p => ListSensorCmdExecute(), p => ListSensorCmdCanExecute()));
+                return _cmdListSensors ?? (_cmdListSensors = new RelayCommand(p => ListSensorCmdExecute(), p => ListSensorCmdCanExecute()));
             }
         }
         /// <summary>
@@ -567,7 +567,7 @@ namespace ObreRel.Tabs.Code
 
         #region AutoSearchCommand
 
-        private RelayCommand _autoSearchCmdExecute;
+        private RelayCommand _cmdAutoSearch;
         /// <summary>
         /// Apply command to property.
         /// </summary>
@@ -575,7 +575,7 @@ namespace ObreRel.Tabs.Code
         {
             get
             {
-                return _autoSearchCmdExecute ?? (_autoSearchCmdExecute = new RelayCommand(p => AutoSearchCmdExecute(), p => AutoSearchCmdCanExecute()));
+                return _cmdAutoSearch ?? (_cmdAutoSearch = new RelayCommand(p => AutoSearchCmdExecute(), p => AutoSearchCmdCanExecute()));
             }
         }
         /// <summary>
