@@ -484,8 +484,7 @@ public class DeviceConfigViewModel : ViewModelBase
     {
         if (TelnetDevice != null)
         {
-            string strCommand = "SET AUTO N";
-            TelnetDevice.SendCommand(strCommand);
+            TelnetDevice.SendCommand("SET AUTO N");
         }
     }
 }

@@ -123,9 +123,7 @@ namespace ObreRel
             }
 
             // check for response
-            var fwVersion = response.ToString();
-
-            return fwVersion;
+            return response.ToString();
         }
 
         //
@@ -161,9 +159,7 @@ namespace ObreRel
             }
 
             // check for response
-            var fwVersion = buffer.ToString();
-
-            return fwVersion;
+            return buffer.ToString();
         }
 
         // 

@@ -602,8 +602,7 @@ namespace ObreRel
             int timeoutSec = 2;
 
             byte[] buffer = new byte[1024];
-            string sendString = command;
-            byte[] sendbytes = Encoding.UTF8.GetBytes(sendString + "\n");
+            byte[] sendbytes = Encoding.UTF8.GetBytes(command + "\n");
             int retVal = 1;
             bool reached = false;
             Client.ReceiveTimeout = timeoutSec * 1000;
@@ -773,9 +772,8 @@ namespace ObreRel
                 {
                     received = Client.Receive(retVal, SocketFlags.None);
                 }
-                catch (SocketException ex)
+                catch (SocketException)
                 {
-                    SocketError xE = ex.SocketErrorCode;
                 }
                 result = Encoding.UTF8.GetString(retVal, 0, received);
             }
@@ -790,14 +788,13 @@ namespace ObreRel
         {
             // newline is sometimes needed, auto append when needed
             // better add based on command requirement
-            string line = data;
             // Empty data still becomes a newline.
-            if (string.IsNullOrEmpty(line) || (line.EndsWith('\n') == false))
+            if (string.IsNullOrEmpty(data) || (data.EndsWith('\n') == false))
             {
-                line += "\n";
+                data += "\n";
             }
 
-            byte[] sendbytes = Encoding.UTF8.GetBytes(line);
+            byte[] sendbytes = Encoding.UTF8.GetBytes(data);
             var er = 1;
 
             Clean();

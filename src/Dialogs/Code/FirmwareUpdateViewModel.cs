@@ -214,8 +214,7 @@ namespace ObreRel.Dialogs.Code
             var openFileDialog = new OpenFileDialog() { Filter = "Bin files (*.bin)|*.bin|All files (*.*)|*.*" };
             if (openFileDialog.ShowDialog() == true)
             {
-                string? filepath = openFileDialog.FileName;
-                FilePath = filepath;
+                FilePath = openFileDialog.FileName;
             }
         }
 

@@ -440,7 +440,7 @@ namespace ObreRel.Tabs.Code
                 dialog.Top = availableRect.Top + (availableRect.Height - dialog.ActualHeight) / 2.0;
             };
 
-            if ((bool?)dialog.ShowDialog() == true)
+            if (dialog.ShowDialog() == true)
             {
                 // The list is emptied only when the reply contains "ALL SENSORS CLEARED".
                 // Otherwise it stays unchanged and no message is shown.
